@@ -1,5 +1,4 @@
 using LanvoTo.ModelCS;
-using Plugin.Permissions.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 namespace LanvoTo.Droid {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource {
 		
 		public partial class Styleable {

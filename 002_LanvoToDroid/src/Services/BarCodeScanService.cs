@@ -7,6 +7,7 @@ using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LanvoTo.Droid.Services.BarCodeScanService))]
 namespace LanvoTo.Droid.Services
 {
     public class BarCodeScanService : ScanService

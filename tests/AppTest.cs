@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using Android.StandIn;
+using MySqlConnector;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LanvoTo.Tests
+{
+    // Each test starts the app the way Android does (the launcher) on a fresh handset, against the
+    // database the app names; rows a test needs it writes itself.
+    public abstract class AppTest : IDisposable
+    {
+        protected readonly Screen Screen;
+
+        protected AppTest()
+        {
+            Common_Datas.connStr = Common_Datas.Mconn.ToString();
+            Exec("REPLACE INTO c_damsouser (user, pw, check_pw, department, gb) VALUES ('tester', '1234', 'FALSE', 'QA', 16)");
+            Screen = Launcher.Start(typeof(Droid.SplashActivity).Assembly);
+        }
+
+        public void Dispose() => Host.Active.Stop();
+
+        protected int ToastCount => Screen.Toasts.Count;
+
+        protected void WaitForToast(string text, int after = 0) =>
+            Screen.WaitFor(() => Screen.Toasts.Skip(after).Contains(text));
+
+        protected void WaitForPage<T>() where T : Page => Screen.WaitFor(() => Screen.Page is T);
+
+        protected void WaitForLoginPage() =>
+            Screen.WaitFor(() => Screen.Page is LoginPage && !string.IsNullOrEmpty(Text("LFileVersion")) && !Screen.Find<ActivityIndicator>("activityIndicator").IsRunning);
+
+        protected void Login(string id = "tester", string pw = "1234")
+        {
+            WaitForLoginPage();
+            Screen.Type("Uid", id);
+            Screen.Type("Upw", pw);
+            Screen.Click("로그인");
+        }
+
+        // Logs in as a user with the authority gb and opens the main menu's tile.
+        protected void Open<T>(string tile, int gb = 16) where T : Page
+        {
+            Exec("UPDATE c_damsouser SET gb = @p0 WHERE user = 'tester'", gb);
+            Login();
+            WaitForPage<MainPage>();
+            Screen.Tap(tile);
+            WaitForPage<T>();
+        }
+
+        protected string Text(string name) => Screen.Run(() => Screen.Find<Element>(name) switch
+        {
+            Label label => label.Text,
+            InputView input => input.Text,
+            var other => throw new ArgumentException(other.GetType().Name),
+        });
+
+        protected string[] Rows(string list) => Screen.Run(() =>
+            Screen.Text.Split('\n').Where(l => l.StartsWith("| ")).Select(l => l.TrimEnd()).ToArray());
+
+        protected static object Exec(string sql, params object[] args)
+        {
+            using var conn = new MySqlConnection(Common_Datas.Mconn.ToString());
+            conn.Open();
+            using var cmd = new MySqlCommand(sql, conn);
+            for (int i = 0; i < args.Length; i++)
+                cmd.Parameters.AddWithValue("@p" + i, args[i]);
+            return cmd.ExecuteScalar();
+        }
+    }
+}
