@@ -13,14 +13,19 @@ namespace LanvoTo.Tests
     // database the app names; rows a test needs it writes itself.
     public abstract class AppTest : IDisposable
     {
-        protected readonly Screen Screen;
+        protected static readonly string LiveDb = Common_Datas.Mconn.ToString();
+        // The database's address with a port where nothing listens.
+        protected static readonly string DeadDb = new MySqlConnectionStringBuilder(LiveDb) { Port = 1 }.ToString();
+        Screen screen;
 
         protected AppTest()
         {
-            Common_Datas.connStr = Common_Datas.Mconn.ToString();
+            Common_Datas.connStr = LiveDb;
             Exec("REPLACE INTO c_damsouser (user, pw, check_pw, department, gb) VALUES ('tester', '1234', 'FALSE', 'QA', 16)");
-            Screen = Launcher.Start(typeof(Droid.SplashActivity).Assembly);
         }
+
+        // The app starts when the test first looks at the screen, after the rows it set up.
+        protected Screen Screen => screen ??= Launcher.Start(typeof(Droid.SplashActivity).Assembly);
 
         public void Dispose() => Host.Active.Stop();
 
@@ -59,8 +64,8 @@ namespace LanvoTo.Tests
             var other => throw new ArgumentException(other.GetType().Name),
         });
 
-        protected string[] Rows(string list) => Screen.Run(() =>
-            Screen.Text.Split('\n').Where(l => l.StartsWith("| ")).Select(l => l.TrimEnd()).ToArray());
+        // The list rows on the screen, as it prints them.
+        protected string[] Rows() => Screen.Text.Split('\n').Where(l => l.StartsWith("| ")).Select(l => l.TrimEnd()).ToArray();
 
         protected static object Exec(string sql, params object[] args)
         {

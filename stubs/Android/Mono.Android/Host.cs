@@ -39,6 +39,7 @@ namespace Android.StandIn
         public static Host Start()
         {
             Active?.Stop();
+            Xamarin.Forms.Platform.Android.Platform.Current = null;
             Active = new Host();
             Application.Context = new Application();
             return Active;
