@@ -67,6 +67,16 @@ namespace LanvoTo.Tests
         // The list rows on the screen, as it prints them.
         protected string[] Rows() => Screen.Text.Split('\n').Where(l => l.StartsWith("| ")).Select(l => l.TrimEnd()).ToArray();
 
+        // Shows the camera a frame holding a Code 128 barcode of text (or a blank frame for null).
+        protected static bool ShowCamera(string text)
+        {
+            var writer = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.CODE_128, Options = new ZXing.Common.EncodingOptions { Width = 400, Height = 120 } };
+            var frame = writer.Write(text ?? "X");
+            if (text == null)
+                Array.Fill(frame.Pixels, (byte)255);
+            return ZXing.Mobile.Camera.Show(frame.Pixels, frame.Width, frame.Height);
+        }
+
         protected static object Exec(string sql, params object[] args)
         {
             using var conn = new MySqlConnection(Common_Datas.Mconn.ToString());
