@@ -61,7 +61,7 @@ namespace LanvoTo
                 // check.
                 if (!string.Equals(E_Location.Text, E_DLocation.Text))
                 {
-                    if (Update_Location(E_Location.Text, E_DLocation.Text))
+                    if (Check_DLocation() && Update_Location(E_Location.Text, E_DLocation.Text))
                     {                        
                         await DisplayAlert("완료", E_Location.Text + " 주소 =>> " + E_DLocation.Text + " 주소에 이동을 완료 했습니다.", "확인");
                         // After a move, the target becomes the new source and is reloaded. The
@@ -112,7 +112,7 @@ namespace LanvoTo
                     // step.
                     if (!string.Equals(E_Location.Text, E_DLocation.Text))
                     {
-                        if (Update_Location(E_Location.Text, E_DLocation.Text))
+                        if (Check_DLocation() && Update_Location(E_Location.Text, E_DLocation.Text))
                         {
                             await DisplayAlert("완료", E_Location.Text + " 주소 =>> " + E_DLocation.Text + " 주소에 이동을 완료 했습니다.", "확인");
                             E_Location.Text = E_DLocation.Text;
@@ -391,8 +391,10 @@ namespace LanvoTo
                     }
                     else
                     {
-                        // When there are no rows, the item list and the sum labels are not reset.
-                        // They still show the previous location's figures.
+                        // When there are no rows, the item list is already cleared above and the
+                        // sum labels go back to their captions.
+                        L_sumA.Text = "검색된 품목수 : ";
+                        L_sumB.Text = "검색된 품목합 : ";
                         DependencyService.Get<IMessage>().ShortAlert("작업가능한 대상이 없습니다.");
                     }
                 }
