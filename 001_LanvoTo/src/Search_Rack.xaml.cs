@@ -183,6 +183,18 @@ namespace LanvoTo
                 // list stays empty and the EmptyView text shows.
                 CV_Search.ItemsSource = null;
                 SearchList.Clear();
+                // The sums start from their captions, so a search that finds nothing shows no
+                // figures from the previous one.
+                if (RB_Gb == true)
+                {
+                    L_sumA.Text = "검색된 위치수 : ";
+                    L_sumB.Text = "검색된 품목합 : ";
+                }
+                else
+                {
+                    L_sumA.Text = "검색된 품목수 : ";
+                    L_sumB.Text = "검색된 품목합 : ";
+                }
 
                 if (Reader.HasRows)
                 {
@@ -199,16 +211,6 @@ namespace LanvoTo
                     }
 
                     CV_Search.ItemsSource = SearchList;
-                    if (RB_Gb == true)
-                    {
-                        L_sumA.Text = "검색된 위치수 : ";
-                        L_sumB.Text = "검색된 품목합 : ";
-                    }
-                    else
-                    {
-                        L_sumA.Text = "검색된 품목수 : ";
-                        L_sumB.Text = "검색된 품목합 : ";
-                    }
                     L_sumA.Text += iSumA.ToString();
                     // The "#,###" format prints 12345 as 12,345. A total of 0 prints as an empty
                     // string.
