@@ -20,7 +20,8 @@ namespace LanvoTo.Tests
 
         protected AppTest()
         {
-            Common_Datas.connStr = LiveDb;
+            // The app's shared state starts afresh, as in a new process.
+            typeof(Common_Datas).TypeInitializer.Invoke(null, null);
             Exec("REPLACE INTO c_damsouser (user, pw, check_pw, department, gb) VALUES ('tester', '1234', 'FALSE', 'QA', 16)");
         }
 

@@ -103,9 +103,9 @@ namespace LanvoTo
             if (!string.IsNullOrEmpty(E_SearchP.Text))
             {
                 Common_Datas.Search_Barcode = E_SearchP.Text;
-                // Only a result of exactly 1 searches directly. Any other result opens the picker,
-                // which leaves its choice in Search_Barcode.
-                if (CommonCS.DataCheckActivity.Check_rData("Barcode").Equals(1))
+                // Only a text that is exactly one product's barcode searches directly. Any other
+                // text opens the picker, which leaves its choice in Search_Barcode.
+                if (CommonCS.DataCheckActivity.Check_rData("Barcode").Equals(true))
                 {
                     Get_DataList();
                 }
