@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using LanvoTo.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -99,18 +100,18 @@ namespace LanvoTo.Tests
         }
 
         [Fact]
-        public void BarCodeScanService_ReturnsTheScannedText_OrNullWhenCancelled()
+        public async Task BarCodeScanService_ReturnsTheScannedText_OrNullWhenCancelled()
         {
             WaitForLoginPage();
             var scanner = Screen.Run(() => DependencyService.Get<ScanService>());
 
             var scan = scanner.ScanAsync();
             Assert.True(ShowCamera(Cup));
-            Assert.Equal(Cup, scan.Result);
+            Assert.Equal(Cup, await scan);
 
             scan = scanner.ScanAsync();
             ZXing.Mobile.Camera.Cancel();
-            Assert.Null(scan.Result);
+            Assert.Null(await scan);
         }
     }
 }

@@ -92,7 +92,7 @@ namespace LanvoTo.Tests
             Screen.Click("완료");
             WaitForToast("완료했습니다.");
             Assert.Equal("", Text("E_Location"));
-            Assert.Empty(Rows().Where(r => r.Contains("8809990000011")));
+            Assert.DoesNotContain(Rows(), r => r.Contains("8809990000011"));
             Assert.Equal("구분없음", Exec("SELECT sgb FROM r_rackni WHERE location = 'T-I-01' AND quantity = 2"));
         }
 

@@ -151,12 +151,12 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     // Shows the application's pages as the Android renderers do, without drawing them.
-    public sealed class Platform
+    internal sealed class Platform
     {
         // Sent by a popup (Xamarin.CommunityToolkit) when it opens, with its light-dismiss action,
         // and when it closes.
-        public const string PopupOpenedSignalName = "Xamarin.CommunityToolkit.PopupOpened";
-        public const string PopupClosedSignalName = "Xamarin.CommunityToolkit.PopupClosed";
+        const string PopupOpenedSignalName = "Xamarin.CommunityToolkit.PopupOpened";
+        const string PopupClosedSignalName = "Xamarin.CommunityToolkit.PopupClosed";
 
         readonly Application application;
         readonly List<AlertArguments> alerts = new List<AlertArguments>();
