@@ -88,7 +88,6 @@ namespace LanvoTo.Tests
                 Exec("SELECT CONCAT_WS('|', location, prodcode, barcode, quantity, worker, sgb, memo) FROM r_rackni WHERE location = 'T-I-01' AND quantity = 41"));
 
             Screen.Type("E_Bulk", "2");
-            Screen.Unfocus();
             Screen.Click("완료");
             WaitForToast("완료했습니다.");
             Assert.Equal("", Text("E_Location"));

@@ -235,6 +235,14 @@ namespace Xamarin.Forms.Platform.Android
 
         public void LightDismiss() => lightDismiss?.Invoke();
 
+        // A touch on the page: as Forms 5's root view does, a touch on another element first takes
+        // the focus from the focused field.
+        internal void Touch(VisualElement element)
+        {
+            if (Focused != null && Focused != element)
+                Focused.Unfocus();
+        }
+
         void Show(Page page)
         {
             if (page is NavigationPage navigation)

@@ -80,12 +80,17 @@ namespace Android.StandIn
         public void Click(string buttonText)
         {
             var button = Button(buttonText);
-            Run(() => button.SendClicked());
+            Run(() =>
+            {
+                Platform.Touch(button);
+                button.SendClicked();
+            });
         }
 
         // Taps the element: its tap recognizers fire (a double tap for one that wants two).
         public void Tap(View view) => Run(() =>
         {
+            Platform.Touch(view);
             foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                 tap.SendTapped(view);
         });
@@ -95,7 +100,11 @@ namespace Android.StandIn
         public void Select(string listName, int row)
         {
             var list = Find<SelectableItemsView>(listName);
-            Run(() => list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(row));
+            Run(() =>
+            {
+                Platform.Touch(list);
+                list.SelectedItem = list.ItemsSource.Cast<object>().ElementAt(row);
+            });
         }
 
         public void Back() => Run(() => host.Foreground.OnBackPressed());
