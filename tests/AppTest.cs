@@ -20,8 +20,8 @@ namespace LanvoTo.Tests
 
         protected AppTest()
         {
-            // The app's shared state starts afresh, as in a new process.
-            typeof(Common_Datas).TypeInitializer.Invoke(null, null);
+            // A test may have pointed the app at a dead database; each one starts at the app's own.
+            Common_Datas.connStr = LiveDb;
             Exec("REPLACE INTO c_damsouser (user, pw, check_pw, department, gb) VALUES ('tester', '1234', 'FALSE', 'QA', 16)");
         }
 
