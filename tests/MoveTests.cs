@@ -92,5 +92,33 @@ namespace LanvoTo.Tests
             Assert.Equal(12m, Sum("T-M-04", "T-MOV-A"));
             Assert.Equal(0m, Sum("T-M-01", "T-MOV-B"));
         }
+
+        [Fact]
+        public void Move_TakesTheSourceInTheField_ThoughAnotherWasSearched()
+        {
+            Search("T-M-01");
+            Screen.Type("E_Location", "T-M-03");
+            Screen.Type("E_DLocation", "T-M-05");
+            Screen.Click("변경 실행");
+            Screen.WaitFor(() => Screen.Alert?.Title == "완료");
+            Screen.Answer(true);
+
+            Assert.Equal(3m, Sum("T-M-05", "T-MOV-A"));
+            Assert.Equal(0m, Sum("T-M-03", "T-MOV-A"));
+            Assert.Equal(12m, Sum("T-M-01", "T-MOV-A"));
+        }
+
+        [Fact]
+        public void Move_ThatFailsHalfway_BooksNothing()
+        {
+            Exec("UPDATE r_rackni SET memo = REPEAT('m', 250) WHERE location = 'T-M-01' AND prodcode = 'T-MOV-B'");
+            Search("T-M-01");
+            Screen.Type("E_DLocation", "T-M-06");
+            Screen.Click("변경 실행");
+
+            WaitForPage<ErrorPage>();
+            Assert.Equal(0L, Exec("SELECT COUNT(*) FROM r_rackni WHERE location = 'T-M-06'"));
+            Assert.Equal(12m, Sum("T-M-01", "T-MOV-A"));
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using Xamarin.Forms;
 using Xunit;
 
@@ -130,14 +132,41 @@ namespace LanvoTo.Tests
         }
 
         [Fact]
-        public void Details_WithoutHeadOfficeStock_OpenTheErrorPage_WhichLogsTheError()
+        public void Details_KeepTheImageAddress_WhenTheImageServerIsUnreachable()
         {
-            Exec("DELETE FROM c_damsouser_log WHERE user = 'tester' AND action LIKE 'LanvoTo.Selected_Addr%'");
-            Search("T-S-03");
-            Screen.Select("CV_Search", 0);
+            var proxy = HttpClient.DefaultProxy;
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                Search("T-S-01");
+                OpenRow(0);
+                Screen.WaitFor(() => Image() == "http://images.example/ShapeImage/BOX.jpg");
+                TapStock();
+                WaitForPage<Selected_Product>();
+                Screen.WaitFor(() => Image() == "http://imageserver.example/ShapeImage/BOX.jpg");
+            }
+            finally
+            {
+                HttpClient.DefaultProxy = proxy;
+            }
+        }
 
-            WaitForPage<ErrorPage>();
-            Assert.Contains("FormatException", (string)Exec("SELECT detail_action FROM c_damsouser_log WHERE user = 'tester' AND action = 'LanvoTo.Selected_Addr.Update_ProdVals'"));
+        [Fact]
+        public void Details_WithoutHeadOfficeStock_ShowTheRackStockShort()
+        {
+            Exec("INSERT INTO r_rackni (location, prodcode, barcode, quantity, worker) VALUES ('T-S-04', 'T-SR-C', '8809990002035', 2, 'x')");
+            Search("T-S-03");
+            OpenRow(0);
+            Assert.Equal("", Text("L_Whq"));
+            Assert.Equal("3", Text("L_RNq"));
+            Assert.Equal("-3", Text("L_DIFq"));
+
+            TapStock();
+            WaitForPage<Selected_Product>();
+            Assert.Equal("-3", Text("L_DIFq"));
+            Screen.Select("CV_Selected_Product", 1);
+            Assert.Equal("-3", Text("L_DIFq"));
+            Assert.IsType<Selected_Product>(Screen.Page);
         }
     }
 }

@@ -43,13 +43,15 @@ namespace LanvoTo.Tests
         }
 
         [Fact]
-        public void VersionCheckFailure_ShowsErrorPage()
+        public void VersionCheckFailure_ShowsErrorPage_WhichLogsTheError()
         {
+            Exec("DELETE FROM c_damsouser_log WHERE action LIKE 'LanvoTo.LoginPage%'");
             Exec("UPDATE 0_app_init SET AppName = 'LanvoTo-off' WHERE AppName = 'LanvoTo'");
             try
             {
                 WaitForPage<ErrorPage>();
                 Assert.Equal("버전 확인에 실패 했습니다.", Text("L_Err"));
+                Screen.WaitFor(() => Exec("SELECT detail_action FROM c_damsouser_log WHERE action LIKE 'LanvoTo.LoginPage%'") as string == "버전 확인에 실패 했습니다.");
             }
             finally
             {
@@ -58,16 +60,27 @@ namespace LanvoTo.Tests
         }
 
         [Fact]
+        public void Start_WithTheDatabaseUnreachable_ShowsErrorPage()
+        {
+            Common_Datas.connStr = DeadDb;
+
+            WaitForPage<ErrorPage>();
+            Assert.Equal("버전 확인에 실패 했습니다.", Text("L_Err"));
+        }
+
+        [Fact]
         public void Login_OpensMainPage_KeepsIdAndPassword_AndLogsSuccess()
         {
             Exec("DELETE FROM c_damsouser_log WHERE user = 'tester'");
             Preferences.Set("LoginID", "someone");
+            Preferences.Set("LoginPW", "");
 
             Login();
 
             WaitForPage<MainPage>();
             Assert.Equal("tester", Preferences.Get("LoginID", ""));
-            Assert.Equal("1234", Preferences.Get("LoginPW", ""));
+            Assert.Equal("", Preferences.Get("LoginPW", ""));
+            Assert.Equal("1234", SecureStorage.GetAsync("LoginPW").Result);
             Assert.Equal("로그인 성공", Exec("SELECT detail_action FROM c_damsouser_log WHERE user = 'tester'"));
 
             Screen.Tap("I_Logout");

@@ -78,6 +78,7 @@ namespace LanvoTo
                 else
                 {
                     Common_Datas.Search_Barcode = string.Empty;
+                    E_SearchStr.Text = null;
                     DependencyService.Get<IMessage>().ShortAlert("올바른 품목바코드가 아닙니다.");
                 }
             }
@@ -253,6 +254,11 @@ namespace LanvoTo
             string query = string.Empty;
 
             string gb = ((Button)sender).Text;
+            // A quantity field that still has the focus has not updated L_Checkq yet; taking the
+            // focus from it brings the total up to date before it is checked and saved.
+            E_Box.Unfocus();
+            E_BoxBulk.Unfocus();
+            E_Bulk.Unfocus();
             if (ValidityCheck())
             {
                 MySqlConnection conn = new MySqlConnection(Common_Datas.connStr);

@@ -38,7 +38,7 @@ namespace LanvoTo
             {
                 N = 1;
                 string AA = LFileVersion.Text;
-                if (!AA.Contains(Common_Datas.INI_Version.Substring(0, 3)))
+                if (!AA.StartsWith(Common_Datas.INI_Version.Substring(0, Math.Min(3, Common_Datas.INI_Version.Length))))
                 {
                     await DisplayAlert(Common_Datas.GetAppName, "업그레이드를 시작합니다.." +
                                                               "\r\n" + "설치 버전 : " + LFileVersion.Text + " " +
@@ -111,7 +111,7 @@ namespace LanvoTo
                     else
                     {
                         Preferences.Set("LoginID", Common_Datas.Uid);
-                        Preferences.Set("LoginPW", Common_Datas.Upw);
+                        await SecureStorage.SetAsync("LoginPW", Common_Datas.Upw);
                         Common_Datas.Selected_WH = Preferences.Get("LastWH", "본사_main");
                         LogActivity.Insert_Log(MethodBase.GetCurrentMethod().DeclaringType.FullName, "로그인 성공", Common_Datas.Uid, Common_Datas.Udept);
                         Application.Current.MainPage = new NavigationPage(new MainPage());
@@ -142,14 +142,7 @@ namespace LanvoTo
                 {
                     conn.Open();
                     conn.Close();
-                }
-                catch (Exception S_er)
-                {
-                    Console.WriteLine("[[[[Check_app_init]]]] " + S_er.ToString());
-                    conn.Close();
-                }
-                finally
-                {
+
                     string Selmp = "SELECT * from 0_app_init where AppName = 'LanvoTo' ";
                     MySqlCommand selcom = new MySqlCommand(Selmp, conn);
                     conn.Open();
@@ -165,6 +158,11 @@ namespace LanvoTo
                         }
                         rslt = true;
                     }
+                    conn.Close();
+                }
+                catch (Exception S_er)
+                {
+                    Console.WriteLine("[[[[Check_app_init]]]] " + S_er.ToString());
                     conn.Close();
                 }
             }
@@ -198,7 +196,7 @@ namespace LanvoTo
             var answer = await DisplayAlert(Common_Datas.GetAppName, "프로그램을 종료합니다.", "확인", "취소");
             if (answer)
             {
-                Process.GetCurrentProcess().CloseMainWindow();
+                Process.GetCurrentProcess().Kill();
             }
         }
 
@@ -210,9 +208,10 @@ namespace LanvoTo
             uint time = 2500;
             var m = I_logo.ScaleTo(5, time);
             var n = I_logo.RotateTo(18000, time);
+            await Task.WhenAll(m, n);
             var p = I_logo.ScaleTo(1, time);
             var q = I_logo.RotateTo(9000, time);
-            await Task.WhenAll(m, n, p, q);
+            await Task.WhenAll(p, q);
             I_logo.Rotation = 0; I_logo.RotationX = 0; I_logo.RotationY = 0;
         }
         #endregion

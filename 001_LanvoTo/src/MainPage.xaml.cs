@@ -62,7 +62,7 @@ namespace LanvoTo
             bool result = await DisplayAlert(Common_Datas.GetAppName, "프로그램을 종료합니다.", "확인", "취소");
             if (result)
             {
-                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                System.Diagnostics.Process.GetCurrentProcess().Kill();
             }
         }
 

@@ -61,6 +61,9 @@ namespace LanvoTo
                 // check.
                 if (!string.Equals(E_Location.Text, E_DLocation.Text))
                 {
+                    // The source may have been typed after the last search, so its stock is read
+                    // again before it is moved.
+                    Get_DataList();
                     if (Check_DLocation() && Update_Location(E_Location.Text, E_DLocation.Text))
                     {                        
                         await DisplayAlert("완료", E_Location.Text + " 주소 =>> " + E_DLocation.Text + " 주소에 이동을 완료 했습니다.", "확인");
@@ -112,6 +115,7 @@ namespace LanvoTo
                     // step.
                     if (!string.Equals(E_Location.Text, E_DLocation.Text))
                     {
+                        Get_DataList();
                         if (Check_DLocation() && Update_Location(E_Location.Text, E_DLocation.Text))
                         {
                             await DisplayAlert("완료", E_Location.Text + " 주소 =>> " + E_DLocation.Text + " 주소에 이동을 완료 했습니다.", "확인");
@@ -143,8 +147,8 @@ namespace LanvoTo
         /// <param name="l_dloc">Destination Location (destination)</param>
         public bool Update_Location(string l_tloc, string l_dloc)
         {
-            // Result becomes true once any single insert affects a row. It does not mean that
-            // every row of both phases succeeded.
+            // Result becomes true once any single insert affects a row. Both phases run in one
+            // transaction, so a failure in either books nothing.
             bool Result        = false;
             string Query_Text  = string.Empty;
 
@@ -158,8 +162,9 @@ namespace LanvoTo
                     using (MySqlConnector.MySqlConnection Mysql = new MySqlConnector.MySqlConnection(Common_Datas.connStr))
                     {
                         Mysql.Open();
+                        MySqlConnector.MySqlTransaction Trans = Mysql.BeginTransaction();
 
-                        using (var da = new MySqlConnector.MySqlCommand(Query_Text, Mysql))
+                        using (var da = new MySqlConnector.MySqlCommand(Query_Text, Mysql, Trans))
                         {   //==============================================
                             //  목적지에 수량 등록
                             da.Parameters.Add("@location", MySqlConnector.MySqlDbType.VarChar, 255);
@@ -194,7 +199,7 @@ namespace LanvoTo
                         // Stock is never updated in place. The source is emptied by inserting a
                         // negated row with the same quantity, so the location's SUM(quantity)
                         // drops to zero for each product.
-                        using (var da = new MySqlConnector.MySqlCommand(Query_Text, Mysql))
+                        using (var da = new MySqlConnector.MySqlCommand(Query_Text, Mysql, Trans))
                         {
                             //  기존 자료 삭제 (-수량 처리)
                             da.Parameters.Add("@location", MySqlConnector.MySqlDbType.VarChar, 255);
@@ -231,6 +236,7 @@ namespace LanvoTo
                             }
                         }
 
+                        Trans.Commit();
                         Mysql.Close();
                     }
 

@@ -32,17 +32,28 @@ namespace LanvoTo
 
         private void ZXingScannerView_OnScanResult(ZXing.Result result)
         {
-            if( Gb.Equals("Location") )
+            // The scanner reports from its own thread and may report a code more than once, so
+            // the first result is taken on the main thread and scanning stops there.
+            Device.BeginInvokeOnMainThread(() =>
             {
-                Common_Datas.Search_Location = result.Text;
-            }
-            else
-            {
-                Common_Datas.Search_Barcode = result.Text;
-            }
+                if (!Scanner.IsScanning)
+                {
+                    return;
+                }
+                Scanner.IsScanning = false;
 
-            // Closes after the first scan result.
-            Dismiss("");
+                if( Gb.Equals("Location") )
+                {
+                    Common_Datas.Search_Location = result.Text;
+                }
+                else
+                {
+                    Common_Datas.Search_Barcode = result.Text;
+                }
+
+                // Closes after the first scan result.
+                Dismiss("");
+            });
         }
     }
 }

@@ -121,11 +121,17 @@ namespace LanvoTo
         public async void Get_Image(string p_shape)
         {
             using HttpClient client = new();
-            // Only a "Not Found" reason swaps in the placeholder picture; any other failure keeps
-            // the original address.
-            if ((await client.GetAsync(p_shape)).ReasonPhrase.Equals("Not Found"))
+            // Only a "Not Found" reason swaps in the placeholder picture; any other failure, an
+            // unreachable server too, keeps the original address.
+            try
             {
-                p_shape = "http://images.example/ShapeImage/noimage.jpg";
+                if ((await client.GetAsync(p_shape)).ReasonPhrase.Equals("Not Found"))
+                {
+                    p_shape = "http://images.example/ShapeImage/noimage.jpg";
+                }
+            }
+            catch (Exception)
+            {
             }
             I_Img.Source = p_shape;
         }
@@ -169,9 +175,8 @@ namespace LanvoTo
                 L_Shape.Text = DT_Read.Rows[l_selnum][7].ToString();
                 L_Memo.Text = DT_Read.Rows[l_selnum][3].ToString();
                 // Head-office stock minus rack stock; with main_q 10 and qty 6 the display value
-                // is 4. An empty main_q from the left join makes Convert throw and leads to the
-                // error page.
-                diffq = Convert.ToInt32(L_Whq.Text) - qty;
+                // is 4. An empty main_q from the left join (no head-office row) counts as 0.
+                diffq = Convert.ToInt32(string.IsNullOrEmpty(L_Whq.Text) ? "0" : L_Whq.Text) - qty;
                 L_RNq.Text = qty.ToString();
                 L_DIFq.Text = diffq.ToString();
                 Get_Image("http://images.example/ShapeImage/" + DT_Read.Rows[l_selnum][7].ToString() + ".jpg");

@@ -126,13 +126,19 @@ namespace LanvoTo
         {
             using (var client = new HttpClient())
             {
-                var response = await client.GetAsync(p_shape);
-
-                // Only a "Not Found" reason phrase switches to the placeholder image; other
-                // failure statuses still assign the original address.
-                if (response.ReasonPhrase.Equals("Not Found"))
+                try
                 {
-                    p_shape = "http://imageserver.example/ShapeImage/noimage.jpg";
+                    var response = await client.GetAsync(p_shape);
+
+                    // Only a "Not Found" reason phrase switches to the placeholder image; other
+                    // failure statuses, and an unreachable server, still assign the original address.
+                    if (response.ReasonPhrase.Equals("Not Found"))
+                    {
+                        p_shape = "http://imageserver.example/ShapeImage/noimage.jpg";
+                    }
+                }
+                catch (Exception)
+                {
                 }
 
                 I_Img.Source = p_shape;
@@ -159,8 +165,8 @@ namespace LanvoTo
 
             // Head-office stock minus the total across all rack locations, not just the selected
             // one; for example main_q 50 and rack rows of 12 and 8 give RNq 20 and a difference of
-            // 30.
-            divnum = Convert.ToInt32(L_Whq.Text) - RNq;
+            // 30. An empty main_q from the left join (no head-office row) counts as 0.
+            divnum = Convert.ToInt32(string.IsNullOrEmpty(L_Whq.Text) ? "0" : L_Whq.Text) - RNq;
 
             L_RNq.Text = RNq.ToString();
             L_DIFq.Text = divnum.ToString();

@@ -14,6 +14,8 @@ namespace LanvoTo.Droid
     [Activity(Label = "담소랙니", Theme = "@style/Theme.Splash", MainLauncher = true, NoHistory = true, ScreenOrientation = Android.Content.PM.ScreenOrientation.Sensor, ConfigurationChanges = Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.Orientation)]
     public class SplashActivity : Activity
     {
+        Task startupWork;
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -23,9 +25,13 @@ namespace LanvoTo.Droid
         {
             base.OnResume();
 
-            // Startup runs off the UI thread so the splash theme stays on screen during the wait.
-            Task startupWork = new Task(() => { SimulateStartup(); });
-            startupWork.Start();
+            // Startup runs off the UI thread so the splash theme stays on screen during the wait;
+            // it starts on the first resume only, so the main screen opens once.
+            if (startupWork == null)
+            {
+                startupWork = new Task(() => { SimulateStartup(); });
+                startupWork.Start();
+            }
         }
 
         async Task SimulateStartup()

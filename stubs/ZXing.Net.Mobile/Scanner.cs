@@ -1,6 +1,7 @@
 // Stand-in for ZXing.Net.Mobile(.Forms) over a stand-in for the handset's camera: a test shows
 // the camera a frame of pixels, the real ZXing.Net decodes it, and only a decoded barcode reaches
-// the scanner on screen (a ZXingScannerView that is scanning, or a MobileBarcodeScanner's Scan).
+// the scanner on screen (a ZXingScannerView that is scanning, on the camera's thread, or a
+// MobileBarcodeScanner's Scan).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,12 +59,20 @@ namespace ZXing.Mobile
             ZXingScannerView[] live;
             lock (views)
                 live = views.Select(v => v.TryGetTarget(out var view) ? view : null).Where(v => v != null && v.Live).ToArray();
+            // As on the handset, the result comes from the camera's own thread, and an exception
+            // there stops the app.
             foreach (ZXingScannerView view in live)
-                Device.BeginInvokeOnMainThread(() =>
+                new Thread(() =>
                 {
-                    if (view.Live)
+                    try
+                    {
                         view.RaiseScanResult(result);
-                });
+                    }
+                    catch (Exception e)
+                    {
+                        Device.BeginInvokeOnMainThread(() => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw());
+                    }
+                }) { IsBackground = true, Name = "camera" }.Start();
             return live.Length > 0;
         }
 

@@ -174,6 +174,9 @@ namespace Xamarin.Forms.Platform.Android
             });
             MessagingCenter.Subscribe<VisualElement>(this, PopupClosedSignalName, popup =>
             {
+                // Android lets only the main thread take a view off the screen.
+                if (!Host.Active.IsMainThread)
+                    throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
                 Render(popup, false);
                 if (Popup == popup)
                     Popup = null;
