@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Installs and starts the servers LanvoTo talks to, on this machine (idempotent):
-# Debian's MariaDB on 127.0.0.1:3308 with database TeldalorWeb (001_LanvoTo/db/schema.sql and
+# Debian's MariaDB on 127.0.0.1:3308 with database TeldalorWeb (LanvoTo/db/schema.sql and
 # the sample rows stubs/db/sample.sql, loaded anew), Debian's nginx on 127.0.0.1:80 serving
 # stubs/www, and /etc/hosts mapping the app's host names to 127.0.0.1.
 set -euo pipefail
@@ -36,7 +36,7 @@ CREATE USER IF NOT EXISTS '<db_user>'@'localhost' IDENTIFIED BY '<db_password>';
 CREATE USER IF NOT EXISTS '<db_user>'@'%' IDENTIFIED BY '<db_password>';
 GRANT ALL ON TeldalorWeb.* TO '<db_user>'@'localhost', '<db_user>'@'%';
 SQL
-mariadb -uroot TeldalorWeb < "$root/001_LanvoTo/db/schema.sql"
+mariadb -uroot TeldalorWeb < "$root/LanvoTo/db/schema.sql"
 mariadb -uroot TeldalorWeb < "$here/db/sample.sql"
 
 # nginx on 80

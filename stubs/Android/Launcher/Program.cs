@@ -2,4 +2,4 @@
 // (its assembly) and prints its screen whenever it changes, until stopped.
 using System.Reflection;
 
-Android.StandIn.Launcher.Run(Assembly.Load(args.Length > 0 ? args[0] : "LanvoToDroid"));
+Android.StandIn.Launcher.Run(Assembly.Load(args.Length > 0 ? args[0] : "LanvoTo.Droid"));
