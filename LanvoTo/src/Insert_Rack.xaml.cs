@@ -168,7 +168,7 @@ namespace LanvoTo
             // every other filled field having passed this check when it lost focus.
             if (!string.IsNullOrEmpty(((Entry)sender).Text))
             {
-                if (!int.TryParse(((Entry)sender).Text, out int trydouble))
+                if (!int.TryParse(((Entry)sender).Text, out _))
                 {
                     DependencyService.Get<IMessage>().ShortAlert(((Entry)sender).Text + " 은 숫자가 아닙니다. 올바른 숫자를 입력해주세요.");
                     ((Entry)sender).Text = string.Empty;

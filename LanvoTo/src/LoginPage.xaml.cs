@@ -143,8 +143,8 @@ namespace LanvoTo
                     conn.Open();
                     conn.Close();
 
-                    string Selmp = "SELECT * from 0_app_init where AppName = 'LanvoTo' ";
-                    MySqlCommand selcom = new MySqlCommand(Selmp, conn);
+                    string sqlstr = "SELECT * from 0_app_init where AppName = 'LanvoTo' ";
+                    MySqlCommand selcom = new MySqlCommand(sqlstr, conn);
                     conn.Open();
                     var dr = selcom.ExecuteReader();
                     if (dr.HasRows)

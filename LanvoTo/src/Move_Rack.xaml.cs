@@ -143,9 +143,9 @@ namespace LanvoTo
         /// <summary>
         /// 수량을 이동 하는 함수
         /// </summary>
-        /// <param name="l_tloc">targer Location (targer tag)</param>
+        /// <param name="l_sloc">Source Location (source)</param>
         /// <param name="l_dloc">Destination Location (destination)</param>
-        public bool Update_Location(string l_tloc, string l_dloc)
+        public bool Update_Location(string l_sloc, string l_dloc)
         {
             // Result becomes true once any single insert affects a row. Both phases run in one
             // transaction, so a failure in either books nothing.
@@ -154,7 +154,7 @@ namespace LanvoTo
 
             // With either location empty, no query runs and the method returns false, so the
             // caller shows the failure alert.
-            if ((!string.IsNullOrEmpty(l_tloc)) && (!string.IsNullOrEmpty(l_dloc)))
+            if ((!string.IsNullOrEmpty(l_sloc)) && (!string.IsNullOrEmpty(l_dloc)))
             {
                 try
                 {
@@ -164,32 +164,32 @@ namespace LanvoTo
                         Mysql.Open();
                         MySqlConnector.MySqlTransaction Trans = Mysql.BeginTransaction();
 
-                        using (var da = new MySqlConnector.MySqlCommand(Query_Text, Mysql, Trans))
+                        using (var cmd = new MySqlConnector.MySqlCommand(Query_Text, Mysql, Trans))
                         {   //==============================================
                             //  목적지에 수량 등록
-                            da.Parameters.Add("@location", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@prodcode", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@barcode", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@q", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@worker", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@sgb", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@memo", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@location", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@prodcode", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@barcode", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@q", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@worker", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@sgb", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@memo", MySqlConnector.MySqlDbType.VarChar, 255);
 
                             // Each row read by Get_DataList is posted to the target as its own row
                             // with the summed quantity, so one insert per product line. If DT_Read
                             // is empty nothing is inserted and Result stays false.
                             foreach (DataRow row in DT_Read.Rows)
                             {
-                                da.Parameters["@location"].Value = l_dloc;
-                                da.Parameters["@prodcode"].Value = row["prodcode"];
-                                da.Parameters["@barcode"].Value = row["barcode"];
-                                da.Parameters["@q"].Value = row["q"];
-                                da.Parameters["@worker"].Value = row["worker"];
-                                da.Parameters["@sgb"].Value = row["sgb"];
+                                cmd.Parameters["@location"].Value = l_dloc;
+                                cmd.Parameters["@prodcode"].Value = row["prodcode"];
+                                cmd.Parameters["@barcode"].Value = row["barcode"];
+                                cmd.Parameters["@q"].Value = row["q"];
+                                cmd.Parameters["@worker"].Value = row["worker"];
+                                cmd.Parameters["@sgb"].Value = row["sgb"];
                                 // The memo prefix marks a moved-in row. "?." keeps a missing memo
                                 // from throwing, and the result is the bare prefix.
-                                da.Parameters["@memo"].Value = "[이동]" + row["memo"]?.ToString();
-                                if (da.ExecuteNonQuery() > 0)
+                                cmd.Parameters["@memo"].Value = "[이동]" + row["memo"]?.ToString();
+                                if (cmd.ExecuteNonQuery() > 0)
                                 {
                                     Result = true;
                                 }
@@ -199,37 +199,37 @@ namespace LanvoTo
                         // Stock is never updated in place. The source is emptied by inserting a
                         // negated row with the same quantity, so the location's SUM(quantity)
                         // drops to zero for each product.
-                        using (var da = new MySqlConnector.MySqlCommand(Query_Text, Mysql, Trans))
+                        using (var cmd = new MySqlConnector.MySqlCommand(Query_Text, Mysql, Trans))
                         {
                             //  기존 자료 삭제 (-수량 처리)
-                            da.Parameters.Add("@location", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@prodcode", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@barcode", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@q", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@worker", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@sgb", MySqlConnector.MySqlDbType.VarChar, 255);
-                            da.Parameters.Add("@memo", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@location", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@prodcode", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@barcode", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@q", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@worker", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@sgb", MySqlConnector.MySqlDbType.VarChar, 255);
+                            cmd.Parameters.Add("@memo", MySqlConnector.MySqlDbType.VarChar, 255);
 
                             // Both loops read the same DT_Read rows, so what is booked into the
                             // target always equals what is booked out of the source.
                             foreach (DataRow row in DT_Read.Rows)
                             {
                                 // The source location comes from the row's own location column,
-                                // not from l_tloc. That column was filled with the trimmed,
+                                // not from l_sloc. That column was filled with the trimmed,
                                 // upper-cased entry text.
-                                da.Parameters["@location"].Value = row["location"];
-                                da.Parameters["@prodcode"].Value = row["prodcode"];
-                                da.Parameters["@barcode"].Value = row["barcode"];
+                                cmd.Parameters["@location"].Value = row["location"];
+                                cmd.Parameters["@prodcode"].Value = row["prodcode"];
+                                cmd.Parameters["@barcode"].Value = row["barcode"];
                                 // The group sum from the read query is turned negative here. For
                                 // example, a summed q of 12 posts -12, and 12 + (-12) = 0 leaves
                                 // the source at zero for that product. A non-numeric q throws and
                                 // ends in the error page.
-                                da.Parameters["@q"].Value = Convert.ToInt32(row["q"]) * -1;
-                                da.Parameters["@worker"].Value = row["worker"];
-                                da.Parameters["@sgb"].Value = row["sgb"];
-                                da.Parameters["@memo"].Value = "[이동삭제]" + row["memo"]?.ToString();
+                                cmd.Parameters["@q"].Value = Convert.ToInt32(row["q"]) * -1;
+                                cmd.Parameters["@worker"].Value = row["worker"];
+                                cmd.Parameters["@sgb"].Value = row["sgb"];
+                                cmd.Parameters["@memo"].Value = "[이동삭제]" + row["memo"]?.ToString();
 
-                                if (da.ExecuteNonQuery() > 0)
+                                if (cmd.ExecuteNonQuery() > 0)
                                 {
                                     Result = true;
                                 }
@@ -241,7 +241,7 @@ namespace LanvoTo
                     }
 
                 }
-                catch (Exception Dae)
+                catch (Exception ex)
                 {
                     Result = false;
                     // Network_Check runs first so the error page can tell a connection problem
@@ -251,7 +251,7 @@ namespace LanvoTo
                     // On any database error, the whole app root is replaced by the error page, not
                     // just this page. The exception text has single quotes blanked before it is
                     // passed on.
-                    App.Current.MainPage = new NavigationPage(new ErrorPage(check, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, Dae.ToString().Replace("'"," "), null, null));
+                    App.Current.MainPage = new NavigationPage(new ErrorPage(check, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString().Replace("'"," "), null, null));
                 }
             }
 
@@ -262,7 +262,7 @@ namespace LanvoTo
         {
             bool Result       = false;
             string Query_Text = string.Empty;
-            int Tss           = 0;
+            int Totq          = 0;
             string temp       = string.Empty;
 
             MySqlConnector.MySqlConnection Mysql = new MySqlConnector.MySqlConnection(Common_Datas.connStr);
@@ -274,9 +274,9 @@ namespace LanvoTo
                 // add up to zero.
                 Query_Text = "SELECT *, SUM(quantity) as q FROM r_rackni WHERE location = @location GROUP BY prodcode";
 
-                MySqlConnector.MySqlCommand da = new MySqlConnector.MySqlCommand(Query_Text, Mysql);
-                da.Parameters.AddWithValue("@location", E_DLocation.Text);
-                MySqlConnector.MySqlDataReader rd = da.ExecuteReader();
+                MySqlConnector.MySqlCommand cmd = new MySqlConnector.MySqlCommand(Query_Text, Mysql);
+                cmd.Parameters.AddWithValue("@location", E_DLocation.Text);
+                MySqlConnector.MySqlDataReader rd = cmd.ExecuteReader();
 
                 if (rd.HasRows)
                 {
@@ -285,10 +285,10 @@ namespace LanvoTo
                         // A null sum is counted as "0" so that Convert does not fail.
                         temp = rd["q"]?.ToString() ?? "0";
                         
-                        Tss += Convert.ToInt32(temp);
+                        Totq += Convert.ToInt32(temp);
                     }
 
-                    if (Tss.Equals(0))
+                    if (Totq.Equals(0))
                     {
                         Result = true;
                     }
@@ -298,12 +298,12 @@ namespace LanvoTo
                     Result = true;
                 }
             }
-            catch (Exception Dae)
+            catch (Exception ex)
             {
                 Result = false;
                 bool check = Common_Datas.Network_Check();
 
-                App.Current.MainPage = new NavigationPage(new ErrorPage(check, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, Dae.ToString().Replace("'", " "), null, null));
+                App.Current.MainPage = new NavigationPage(new ErrorPage(check, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString().Replace("'", " "), null, null));
             }
             finally
             {
@@ -338,10 +338,10 @@ namespace LanvoTo
                     // and moved.
                     Query_Text = "SELECT a.barcode, SUM(a.quantity) AS q, MAX(a.sgb) as sgb, MAX(a.memo) as memo, b.maincategory, b.prodname, b.speccode, b.shape , b.prodcode, @uid as worker, a.location FROM r_rackni a LEFT JOIN c_product b ON a.prodcode = b.prodcode WHERE a.location = @location GROUP BY a.prodcode HAVING q != 0 ORDER BY a.wdate desc ";
 
-                    MySqlConnector.MySqlCommand da = new MySqlConnector.MySqlCommand(Query_Text, Mysql);
-                    da.Parameters.AddWithValue("@uid", Common_Datas.Uid);
-                    da.Parameters.AddWithValue("@location", E_Location.Text);
-                    MySqlConnector.MySqlDataReader rd = da.ExecuteReader();
+                    MySqlConnector.MySqlCommand cmd = new MySqlConnector.MySqlCommand(Query_Text, Mysql);
+                    cmd.Parameters.AddWithValue("@uid", Common_Datas.Uid);
+                    cmd.Parameters.AddWithValue("@location", E_Location.Text);
+                    MySqlConnector.MySqlDataReader rd = cmd.ExecuteReader();
 
                     CV_Selected_Product.ItemsSource = null;
 
@@ -379,9 +379,9 @@ namespace LanvoTo
                         }
                         
                         SearchList = new List<Model_Str>();
-                        foreach (DataRow rowd in DT_Read.Rows)
+                        foreach (DataRow row in DT_Read.Rows)
                         {                            
-                            SearchList.Add(new Model_Str(rowd["prodname"].ToString(), rowd["q"].ToString(), "", "", "", "", "", "", "", ""));
+                            SearchList.Add(new Model_Str(row["prodname"].ToString(), row["q"].ToString(), "", "", "", "", "", "", "", ""));
                         }
                         
                         CV_Selected_Product.ItemsSource = SearchList;
@@ -404,11 +404,11 @@ namespace LanvoTo
                         DependencyService.Get<IMessage>().ShortAlert("작업가능한 대상이 없습니다.");
                     }
                 }
-                catch (Exception Dae)
+                catch (Exception ex)
                 {
                     bool check = Common_Datas.Network_Check();
 
-                    App.Current.MainPage = new NavigationPage(new ErrorPage(check, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, Dae.ToString().Replace("'", " "), null, null));
+                    App.Current.MainPage = new NavigationPage(new ErrorPage(check, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString().Replace("'", " "), null, null));
                 }
 
                 Mysql.Close();

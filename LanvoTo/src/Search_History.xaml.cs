@@ -118,7 +118,7 @@ namespace LanvoTo
         }
 
         // 검색버튼
-        void Seach_Clicked(object sender, EventArgs e)
+        void Search_Clicked(object sender, EventArgs e)
         {
             Get_DataList();
         }

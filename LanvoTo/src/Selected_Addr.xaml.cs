@@ -100,10 +100,10 @@ namespace LanvoTo
                     // A new list instance is needed because ItemsSource is reset to it below; rows
                     // keep the DT_Read order, so a list index is also a DT_Read row index.
                     SearchList = new List<Model_Str>();
-                    foreach (DataRow DOB in DT_Read.Rows)
+                    foreach (DataRow row in DT_Read.Rows)
                     {
-                        SearchList.Add(new Model_Str(DOB["prodname"].ToString(),
-                            DOB["q"].ToString(), "", "", "", "", "", "", "", ""));
+                        SearchList.Add(new Model_Str(row["prodname"].ToString(),
+                            row["q"].ToString(), "", "", "", "", "", "", "", ""));
                     }
                     CV_Selected_Product.ItemsSource = SearchList;
                     Myconn.Close();
@@ -139,7 +139,7 @@ namespace LanvoTo
         {
             int diffq = 0;
             int qty = 0;
-            string sqlstr = string.Empty;
+            string qtyStr = string.Empty;
             Common_Datas.SGBString sGBString;
             MySqlConnection Myconn = new MySqlConnection(Common_Datas.connStr);
             try
@@ -160,10 +160,10 @@ namespace LanvoTo
                     // 이제 데이터 읽기
                     while (MyReader.Read())
                     {
-                        sqlstr = MyReader["q"]?.ToString() ?? "0";
+                        qtyStr = MyReader["q"]?.ToString() ?? "0";
                     }
                     // With no matching rows qty stays 0.
-                    qty = Convert.ToInt32(sqlstr);
+                    qty = Convert.ToInt32(qtyStr);
                 }
                 //품명 담기
                 L_Maincategory.Text = DT_Read.Rows[l_selnum][4].ToString();
@@ -207,8 +207,8 @@ namespace LanvoTo
             {
                 // Model_Str compares by reference here, so the index matches the row the item was
                 // built from.
-                int Max = SearchList.IndexOf((Model_Str)e.CurrentSelection[0]);
-                Update_ProdVals(Max);
+                int selectedIndex = SearchList.IndexOf((Model_Str)e.CurrentSelection[0]);
+                Update_ProdVals(selectedIndex);
             }
         }
         async void Tapped_Frame(System.Object sender, System.EventArgs e)

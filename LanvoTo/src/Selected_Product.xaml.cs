@@ -149,7 +149,7 @@ namespace LanvoTo
         {
             Common_Datas.SGBString g_sgbstr;
 
-            int divnum = 0;
+            int diffq = 0;
 
             // Columns are read by position and follow the SELECT list: 0 location, 2 sgb, 3 memo,
             // 4 maincategory, 5 prodname, 6 speccode, 7 shape, 8 main_q. Reordering the query
@@ -166,10 +166,10 @@ namespace LanvoTo
             // Head-office stock minus the total across all rack locations, not just the selected
             // one; for example main_q 50 and rack rows of 12 and 8 give RNq 20 and a difference of
             // 30. An empty main_q from the left join (no head-office row) counts as 0.
-            divnum = Convert.ToInt32(string.IsNullOrEmpty(L_Whq.Text) ? "0" : L_Whq.Text) - RNq;
+            diffq = Convert.ToInt32(string.IsNullOrEmpty(L_Whq.Text) ? "0" : L_Whq.Text) - RNq;
 
             L_RNq.Text = RNq.ToString();
-            L_DIFq.Text = divnum.ToString();
+            L_DIFq.Text = diffq.ToString();
 
             Get_Image("http://imageserver.example/ShapeImage/" + DT_Read.Rows[l_selnum][7].ToString() + ".jpg");
 
