@@ -275,8 +275,8 @@ namespace LanvoTo
                     // The location comes from Common_Datas, not the entry; the two are kept equal
                     // by the scan and unfocus handlers.
                     cmd.Parameters.AddWithValue("@location", Common_Datas.Search_Location ?? string.Empty);
-                    cmd.Parameters.AddWithValue("@prodcode", ((Model_Str)CV_SearchProduct.SelectedItem).Str5.ToString());
-                    cmd.Parameters.AddWithValue("@barcode", ((Model_Str)CV_SearchProduct.SelectedItem).Str1.ToString());
+                    cmd.Parameters.AddWithValue("@prodcode", ((Model_Str)CV_SearchProduct.SelectedItem).Str5);
+                    cmd.Parameters.AddWithValue("@barcode", ((Model_Str)CV_SearchProduct.SelectedItem).Str1);
                     // The quantity is sent as the label's text, so the row stores the total as
                     // last shown on screen.
                     cmd.Parameters.AddWithValue("@quantity", L_Checkq.Text);

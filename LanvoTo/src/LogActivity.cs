@@ -36,11 +36,7 @@ namespace LanvoTo
                     conn.Close();
 
                     loggb = true;
-
-                    if (loggb == true)
-                    {
-                        break;
-                    }
+                    break;
                 }
                 catch (Exception t)
                 {

@@ -29,7 +29,7 @@ namespace LanvoTo
             int N = 0;
             AssemblyName assemblyinfo = GetType().Assembly.GetName();
             Version aVersion = assemblyinfo.Version;
-            LAppName.Text = assemblyinfo.Name.ToString();
+            LAppName.Text = assemblyinfo.Name;
             LFileVersion.Text = aVersion.ToString();
             LCopyright.Text = AssemblyCopyright();
             Common_Datas.GetAppName = LAppName.Text;
@@ -37,14 +37,12 @@ namespace LanvoTo
             if (Check_app_init().Equals(true))
             {
                 N = 1;
-                string AA = LFileVersion.Text;
-                if (!AA.StartsWith(Common_Datas.INI_Version.Substring(0, Math.Min(3, Common_Datas.INI_Version.Length))))
+                if (!LFileVersion.Text.StartsWith(Common_Datas.INI_Version.Substring(0, Math.Min(3, Common_Datas.INI_Version.Length))))
                 {
                     await DisplayAlert(Common_Datas.GetAppName, "업그레이드를 시작합니다.." +
                                                               "\r\n" + "설치 버전 : " + LFileVersion.Text + " " +
                                                               "\r\n" + "최신 버전 : " + Common_Datas.INI_Version, "OK");
-                    var fc = new AutoUpdateView();
-                    await Application.Current.MainPage.Navigation.PushModalAsync(fc);
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new AutoUpdateView());
                     N = 2;
                 }
             }
@@ -61,12 +59,10 @@ namespace LanvoTo
         }
         private void Uid_Completed(object sender, EventArgs e)
         {
-            string U_id = Uid.Text.Trim();
             Upw.Focus();
         }
         private void Upw_Completed(object sender, EventArgs e)
         {
-            string U_pw = Upw.Text?.Trim();
             LoginBtn_Clicked(sender, e);
         }
         private void LoginBtn_Clicked(object sender, EventArgs e)

@@ -74,7 +74,7 @@ namespace LanvoTo
         private void CV_SearchP_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Str3 holds the barcode column, which the calling screen reads from Search_Barcode.
-            Common_Datas.Search_Barcode = ((Model_Str)(CV_SearchP.SelectedItem)).Str3.ToString();
+            Common_Datas.Search_Barcode = ((Model_Str)(CV_SearchP.SelectedItem)).Str3;
 
             Dismiss("");
         }

@@ -242,8 +242,8 @@ namespace LanvoTo
                 // Str7 is bound to the barcode column and Str1 to the location column. The
                 // selected row's barcode and location go to Common_Datas before the detail page
                 // opens.
-                Common_Datas.Search_Barcode = ((Model_Str)CV_Search.SelectedItem).Str7.ToString();
-                Common_Datas.Search_Location = ((Model_Str)CV_Search.SelectedItem).Str1.ToString();
+                Common_Datas.Search_Barcode = ((Model_Str)CV_Search.SelectedItem).Str7;
+                Common_Datas.Search_Location = ((Model_Str)CV_Search.SelectedItem).Str1;
 
                 if (RB_Gb == true)
                 {
